@@ -32,14 +32,14 @@ namespace BepInEx.Logging
 
 namespace BepInEx.Configuration
 {
-    // Keeps each bound entry by section and key, so binding again finds it and a settings screen can list it.
+    // Keeps each bound entry by section and key, so a settings screen can list it.
     public sealed class ConfigFile : Dictionary<(string Section, string Key), ConfigEntryBase>
     {
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription)
         {
-            if (!TryGetValue((section, key), out ConfigEntryBase entry))
-                this[(section, key)] = entry = new ConfigEntry<T> { Value = defaultValue, Description = configDescription };
-            return (ConfigEntry<T>)entry;
+            var entry = new ConfigEntry<T> { Value = defaultValue, Description = configDescription };
+            this[(section, key)] = entry;
+            return entry;
         }
     }
 
