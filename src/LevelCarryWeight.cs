@@ -126,8 +126,7 @@ public sealed class LevelCarryWeightPlugin : BaseUnityPlugin
         // Only the local player gets the bonus. Other players keep the game's value.
         if (__instance == null || __instance != Player.m_localPlayer) return;
 
-        float bonus = BonusFor(__instance.GetSkills()?.GetSkillList(), weightPerStep.Value, levelsPerStep.Value);
-        __result += bonus;
+        __result += BonusFor(__instance.GetSkills()?.GetSkillList(), weightPerStep.Value, levelsPerStep.Value);
     }
 
     internal static float BonusFor(List<Skills.Skill> skills, int addedWeight = 1, int requiredLevels = 1)
@@ -163,5 +162,5 @@ internal sealed class ConfigurationManagerAttributes
 {
     public string DispName;
     public string Category;
-    public System.Action<ConfigEntryBase> CustomDrawer;
+    public Action<ConfigEntryBase> CustomDrawer;
 }
