@@ -56,7 +56,6 @@ namespace BepInEx.Configuration
     public sealed class ConfigDescription(string description, AcceptableValueBase acceptableValues, params object[] tags)
     {
         public string Description { get; } = description;
-        public AcceptableValueBase AcceptableValues { get; } = acceptableValues;
         public object[] Tags { get; } = tags;
     }
 

@@ -6,12 +6,11 @@ using UnityEngine;
 public sealed class Player
 {
     public static Player m_localPlayer;
-    public float m_maxCarryWeight = 300f;
     public Skills m_skills = new Skills();
 
     // Not inlined, so that callers always run the patched method.
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public float GetMaxCarryWeight() => m_maxCarryWeight;
+    public float GetMaxCarryWeight() => 300f;
 
     public Skills GetSkills() => m_skills;
 }
